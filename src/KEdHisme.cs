@@ -1,0 +1,409 @@
+namespace KEdHismeBD {
+    using System;
+    using KactusDiscovery;    
+    using System.Runtime.InteropServices;
+    using System.ServiceModel;
+
+    /// <summary>
+    /// Fixed GUID and ProgId under which COM clients find this class. AutoDual exposes the class
+    /// layout itself, so reordering or changing public members affects clients bound to that
+    /// layout.
+    /// </summary>
+    [Guid("82A3D63E-53EF-4A9C-9711-AF18AF70F1CE")]
+    [ProgId("KEdHismeBD.KEdHisme")]
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    [ComVisible(true)]
+    public class KEdHisme : IKEdHisme, Midas.IAppServer, IDisposable{
+        /// <summary>
+        /// Channel to a session-bound contract. Server state such as login and company lives only
+        /// as long as this channel.
+        /// </summary>
+        private ServiceReference.IKEdHismeWCF com;
+        private object g_data_in;
+        private object g_data_out;
+        private string g_Txterror;
+        private string g_valueA;
+        private string g_valueB;
+        /// <summary>
+        /// Inactivity message shown to the user in place of the transport text when a call fails by
+        /// timeout or lost connection without a retry.
+        /// </summary>
+        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        
+        public KEdHisme() {
+        }
+
+        /// <summary>
+        /// Rebuilds the channel and logs in again after a connection loss or timeout. Only the
+        /// login is replayed; a company set through AsignaEmpresa on the old session is not.
+        /// </summary>
+        private void InicializaServer() {
+            // Uses the address values saved by the last Set_Appserver call. Set_Appserver must
+            // have run before any reconnect.
+            Set_Appserver(g_valueA, g_valueB);
+            // A new channel starts a new server session, so the last login input is replayed on
+            // it. Only a result of 1 counts as failure. If ProgramLogin itself hits a connection
+            // loss or timeout it returns 0, so this method does not throw in that case.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) {
+                throw new System.Runtime.InteropServices.COMException(g_Txterror);
+            }
+        }
+
+        /// <summary>
+        /// Replaces the channel without closing the previous one. The two values are kept for later
+        /// reconnects.
+        /// </summary>
+        public void Set_Appserver(string valueA, string valueB){
+            g_valueA = valueA;
+            g_valueB = valueB;
+            com = new ServiceWrapper<ServiceReference.IKEdHismeWCF>(valueA, valueB).Channel;
+        }
+
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData){
+            try{
+                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                // A null result is returned as DBNull so the COM caller always receives a value.
+                return result ?? System.DBNull.Value;
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException){
+                // Retries once. An exception thrown by this retry or by InicializaServer comes
+                // from inside a catch clause, so the later catch clauses do not handle it and it
+                // reaches the caller unconverted.
+                InicializaServer();
+                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return result ?? System.DBNull.Value;
+            }catch (TimeoutException){
+                InicializaServer();
+                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return result ?? System.DBNull.Value;
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData){
+            object[] objArray1;
+            if (CommandText == null) {
+                CommandText = "";
+            }
+            // A DBNull Params becomes "" and is then wrapped below. For example, DBNull becomes {
+            // "" } and 5 becomes { 5 }, because the service only accepts an object array.
+            if (Params is System.DBNull) {
+                Params = "";
+            }
+            if (!(Params is object[]) || Params is System.DBNull) {
+                object[] objArray2 = new object[1];
+                object o1 = Params;
+                objArray2[0] = o1;
+                objArray1 = objArray2;
+            }else{
+                objArray1 = (object[]) Params;
+            }
+
+            try
+            {
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray1, ref OwnerData);
+                // Params is reset to "" after the call, so the caller never receives the array
+                // sent to the service.
+                Params = "";
+                return result;
+            }
+            catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException){
+                InicializaServer();
+
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray1, ref OwnerData);
+                Params = "";
+                return result;
+            }
+            catch (TimeoutException){
+                InicializaServer();
+
+                // The retry sends objArray1 as it was left by the failed call, because it is
+                // passed by ref.
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray1, ref OwnerData);
+                Params = "";
+                return result;
+            }
+            catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public object AS_DataRequest(string ProviderName, object Data){
+            object[] objArray1;
+            // Any non-DBNull value must be an object array. Other types throw InvalidCastException
+            // here, before the try block, so that error is not converted to a COM error.
+            if (!(Data is System.DBNull)) {
+                objArray1 = (object[]) Data;
+            }else{
+                objArray1 = new object[1];
+                objArray1[0] = "";
+            }
+            try {
+                return com.AS_DataRequest(ProviderName, objArray1);
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException){
+                InicializaServer();
+                return com.AS_DataRequest(ProviderName, objArray1);
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public object AS_GetProviderNames(){
+            try {
+                return com.AS_GetProviderNames();
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException){
+                InicializaServer();
+                return com.AS_GetProviderNames();
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public object AS_GetParams(string ProviderName, ref object OwnerData){
+            try{
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException){
+                InicializaServer();
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData){
+            try{
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException){
+                InicializaServer();
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData){
+            try{
+                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError){
+            try{
+                // Saved before the call so that InicializaServer can replay the same login on a
+                // new channel.
+                g_data_in = p_data_in;
+                object[] objArray1 = (object[]) p_data_in;
+                object[] objArray2;
+                int num2 = com.ProgramLogin(objArray1, out objArray2, out p_txtError);
+                p_data_out = objArray2;
+                return num2;
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException ex){
+                // Connection loss and timeout return 0 with the message in p_txtError, not a COM
+                // error. The caller must check the text as well as the return value.
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
+            }catch (TimeoutException ex){
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// A DBNull input is sent as { "" }. Connection loss and timeout are not retried here and
+        /// are reported with the inactivity message.
+        /// </summary>
+        public int Generic(object pDataIN, out object pDataOUT){
+            object[] objArray1;
+            if (pDataIN is DBNull) {
+                objArray1 = new object[1];
+                objArray1[0] = "";
+            }else{
+                objArray1 = (object[]) pDataIN;
+            }
+            try{
+                object[] objArray2;
+                int num1 = com.Generic(objArray1, out objArray2);
+                pDataOUT = objArray2;
+                return num1;
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public DateTime BuscarFechaServidor(){
+            try{
+                return com.BuscarFechaServidor();
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException ex){
+                // These members separate the type name from the message with two spaces. The AS_
+                // members concatenate them with no separator.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void ActualizarSalidas(string pStCodProg){
+            try{
+                com.ActualizarSalidas(pStCodProg);
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT){
+            try{
+                object[] objArray1 = (object[]) pArrPrograma;
+                object[] objArray2;
+                com.BuscarPathProgramaArreglo(objArray1, pStParams, pStTipUsua, pStCodUsua, out objArray2);
+                pDataOUT = objArray2;
+                return;
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public int GenerarRMT(object pDataIN){
+            try{
+                object[] objArray1 = (object[]) pDataIN;
+                int num1 = com.GenerarRMT(objArray1);
+                return num1;
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void AsignaEmpresa(object pDataIN){
+            try{
+                object[] objArray1 = (object[]) pDataIN;
+                com.AsignaEmpresa(objArray1);
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }catch (CommunicationException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+            }catch (TimeoutException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+            }catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError){
+            try{
+                // The cast is inside the try, so a non-array input is reported as a COM error
+                // carrying the type name.
+                object[] objArray1 = (object[]) pDataIN;
+                object[] objArray2;
+                int num1 = com.EjecutarSQL(objArray1, out objArray2, out pStError);
+                pDataOUT = objArray2;
+                return num1;
+            }catch (System.ServiceModel.FaultException ex){
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException)
+            {
+                // Sends the same input again after logging in on a new channel. Whether the
+                // statement already ran on the server before the connection loss cannot be known
+                // here.
+                InicializaServer();
+
+                object[] objArray1 = (object[])pDataIN;
+                object[] objArray2;
+                int num1 = com.EjecutarSQL(objArray1, out objArray2, out pStError);
+                pDataOUT = objArray2;
+                return num1;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+
+                object[] objArray1 = (object[])pDataIN;
+                object[] objArray2;
+                int num1 = com.EjecutarSQL(objArray1, out objArray2, out pStError);
+                pDataOUT = objArray2;
+                return num1;
+            }
+            catch (System.Exception ex){
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        private void OnChannelFaulted(object sender, EventArgs e)
+        {
+        }
+
+        public void Dispose(){
+            if (com != null) {
+                // A faulted WCF channel cannot be closed, and Close would throw, so it is aborted
+                // instead.
+                if (((System.ServiceModel.IClientChannel) com).State == System.ServiceModel.CommunicationState.Faulted){
+                    ((System.ServiceModel.IClientChannel) com).Abort();
+                    return;
+                }
+                ((System.ServiceModel.ICommunicationObject) ((System.ServiceModel.IClientChannel) com)).Close();
+            }
+        }
+    }
+}
