@@ -6,7 +6,8 @@ namespace AppServer {
     using System.ServiceModel;
     using KEdHismeBD.ServiceReference;
 
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono sends a FaultException's own text only with IncludeExceptionDetailInFaults.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KEdHismeService : IKEdHismeWCF {
         private static string[] providers = new string[0];
         private string user;
@@ -38,7 +39,7 @@ namespace AppServer {
         private void Call(string operation, params object[] args){
             Console.WriteLine(operation + "(" + string.Join(", ", args.Select(Text)) + ")");
             if (user == null) {
-                throw new FaultException("La sesión no ha iniciado sesión: llame primero a ProgramLogin");
+                throw new FaultException("No ha iniciado sesión: llame primero a ProgramLogin");
             }
         }
 
