@@ -33,18 +33,22 @@ namespace AppServer {
             return string.Join("|", items.Select(Text));
         }
 
+        private static void Print(string operation, params object[] args){
+            Console.WriteLine(operation + "(" + string.Join(", ", args.Select(Text)) + ")");
+        }
+
         /// <summary>
         /// Prints the call and refuses it on a session that has not logged in.
         /// </summary>
         private void Call(string operation, params object[] args){
-            Console.WriteLine(operation + "(" + string.Join(", ", args.Select(Text)) + ")");
+            Print(operation, args);
             if (user == null) {
                 throw new FaultException("No ha iniciado sesión: llame primero a ProgramLogin");
             }
         }
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError){
-            Console.WriteLine("ProgramLogin(" + Text(pDataIN) + ")");
+            Print("ProgramLogin", (object) pDataIN);
             string name = pDataIN != null && pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
             if (name == "") {
                 pDataOUT = new object[0];
