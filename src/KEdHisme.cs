@@ -66,17 +66,22 @@ namespace KEdHismeBD {
                 return result ?? System.DBNull.Value;
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
-            }catch (CommunicationException){
-                // Retries once. An exception thrown by this retry or by InicializaServer comes
+            }catch (CommunicationException ex){
+                // Retries once, and only when the channel had already failed before this call, so
+                // the delta never reached the server. Otherwise it may have been applied there and
+                // is not sent again. An exception thrown by this retry or by InicializaServer comes
                 // from inside a catch clause, so the later catch clauses do not handle it and it
                 // reaches the caller unconverted.
                 InicializaServer();
+                if (!(ex is CommunicationObjectFaultedException)) {
+                    throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                }
                 var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return result ?? System.DBNull.Value;
-            }catch (TimeoutException){
+            }catch (TimeoutException ex){
+                // The server may have applied the delta before the timeout, so it is not sent again.
                 InicializaServer();
-                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return result ?? System.DBNull.Value;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }catch (System.Exception ex){
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
             }
@@ -362,12 +367,15 @@ namespace KEdHismeBD {
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             {
-                // Sends the same input again after logging in on a new channel. Whether the
-                // statement already ran on the server before the connection loss cannot be known
-                // here.
+                // Sends the same input again after logging in on a new channel only when the
+                // channel had already failed before this call, so the statement never reached the
+                // server. Otherwise it may have run there and is not sent again.
                 InicializaServer();
+                if (!(ex is CommunicationObjectFaultedException)) {
+                    throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                }
 
                 object[] objArray1 = (object[])pDataIN;
                 object[] objArray2;
@@ -375,15 +383,12 @@ namespace KEdHismeBD {
                 pDataOUT = objArray2;
                 return num1;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The statement may have run on the server before the timeout, so it is not sent
+                // again.
                 InicializaServer();
-
-                object[] objArray1 = (object[])pDataIN;
-                object[] objArray2;
-                int num1 = com.EjecutarSQL(objArray1, out objArray2, out pStError);
-                pDataOUT = objArray2;
-                return num1;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex){
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);

@@ -1,5 +1,6 @@
 namespace KEdHismeBD.Tests {
     using System;
+    using System.Linq;
     using System.Runtime.InteropServices;
     using System.ServiceModel;
     using AppServer;
@@ -35,6 +36,22 @@ namespace KEdHismeBD.Tests {
             object dataOut;
             string error;
             Assert.Equal(0, Login("ana", out dataOut, out error));
+        }
+
+        /// <summary>
+        /// Takes the stand-in's printed calls and drops the session's connection right after the
+        /// call named in Drop has run on the server.
+        /// </summary>
+        private class CallLog : System.IO.StringWriter {
+            public string Drop;
+
+            public override void WriteLine(string value){
+                base.WriteLine(value);
+                if (Drop != null && value.StartsWith(Drop + "(")) {
+                    Drop = null;
+                    OperationContext.Current.Channel.Abort();
+                }
+            }
         }
 
         private void RestartHost(){
@@ -133,9 +150,19 @@ namespace KEdHismeBD.Tests {
             int recsOut;
             object parameters = "A";
             RestartHost();
-            Assert.Equal(1, client.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-            RestartHost();
             Assert.Equal("EMPLEADOS|X|A", ((Midas.IAppServer) client).AS_GetRecords("EMPLEADOS", -1, out recsOut, 0, "X", ref parameters, ref ownerData));
+            // Writes that ran before the connection dropped are reported, not sent again; the next call runs on a new session.
+            var console = Console.Out;
+            var log = new CallLog();
+            Console.SetOut(log);
+            log.Drop = "EjecutarSQL";
+            Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            log.Drop = "AS_ApplyUpdates";
+            Assert.Throws<COMException>(() => ((Midas.IAppServer) client).AS_ApplyUpdates("EMPLEADOS", "DELTA", 0, out recsOut, ref ownerData));
+            Assert.Equal(1, client.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            Console.SetOut(console);
+            Assert.Equal(2, log.ToString().Split('\n').Count(line => line.StartsWith("EjecutarSQL(")));
+            Assert.Equal(1, log.ToString().Split('\n').Count(line => line.StartsWith("AS_ApplyUpdates(")));
             client.Generic(new object[0], out dataOut);
             Assert.Equal(new object[] { "ana", null }, dataOut);
             RestartHost();
