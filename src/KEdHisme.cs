@@ -24,6 +24,7 @@ namespace KEdHismeBD {
         private string g_Txterror;
         private string g_valueA;
         private string g_valueB;
+        private object g_empresa;
         /// <summary>
         /// Inactivity message shown to the user in place of the transport text when a call fails by
         /// timeout or lost connection without a retry.
@@ -34,8 +35,8 @@ namespace KEdHismeBD {
         }
 
         /// <summary>
-        /// Rebuilds the channel and logs in again after a connection loss or timeout. Only the
-        /// login is replayed; a company set through AsignaEmpresa on the old session is not.
+        /// Rebuilds the channel and logs in again after a connection loss or timeout. The login and
+        /// the last company set through AsignaEmpresa are replayed.
         /// </summary>
         private void InicializaServer() {
             // Uses the address values saved by the last Set_Appserver call. Set_Appserver must
@@ -46,6 +47,9 @@ namespace KEdHismeBD {
             // loss or timeout it returns 0, so this method does not throw in that case.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
+            }
+            if (g_empresa != null) {
+                AsignaEmpresa(g_empresa);
             }
         }
 
@@ -344,6 +348,8 @@ namespace KEdHismeBD {
             try{
                 object[] objArray1 = (object[]) pDataIN;
                 com.AsignaEmpresa(objArray1);
+                // Saved so that InicializaServer can set the same company on a new channel.
+                g_empresa = pDataIN;
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException ex){

@@ -142,7 +142,7 @@ namespace KEdHismeBD.Tests {
         }
 
         [Fact]
-        public void LostConnection_RetriesWithLoginReplayed(){
+        public void LostConnection_RetriesWithLoginAndCompanyReplayed(){
             Login();
             client.AsignaEmpresa(new object[] { "EMP01" });
             object dataOut;
@@ -164,7 +164,7 @@ namespace KEdHismeBD.Tests {
             Assert.Equal(2, log.ToString().Split('\n').Count(line => line.StartsWith("EjecutarSQL(")));
             Assert.Equal(1, log.ToString().Split('\n').Count(line => line.StartsWith("AS_ApplyUpdates(")));
             client.Generic(new object[0], out dataOut);
-            Assert.Equal(new object[] { "ana", null }, dataOut);
+            Assert.Equal(new object[] { "ana", "EMP01" }, dataOut);
             RestartHost();
             var ex = Assert.Throws<COMException>(() => client.Generic(new object[0], out dataOut));
             Assert.Contains("El tiempo de inactividad", ex.Message);
