@@ -54,12 +54,15 @@ namespace KEdHismeBD {
         }
 
         /// <summary>
-        /// Replaces the channel without closing the previous one. The two values are kept for later
+        /// Replaces the channel, aborting the previous one. The two values are kept for later
         /// reconnects.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB){
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) {
+                ((System.ServiceModel.IClientChannel) com).Abort();
+            }
             com = new ServiceWrapper<ServiceReference.IKEdHismeWCF>(valueA, valueB).Channel;
         }
 
