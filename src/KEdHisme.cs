@@ -116,9 +116,9 @@ namespace KEdHismeBD {
             try
             {
                 var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray1, ref OwnerData);
-                // Params is reset to "" after the call, so the caller never receives the array
-                // sent to the service.
-                Params = "";
+                // A caller that passed an array receives the array returned by the service; any
+                // other Params is reset to "" after the call.
+                Params = Params is object[] ? (object) objArray1 : "";
                 return result;
             }
             catch (System.ServiceModel.FaultException ex){
@@ -128,7 +128,7 @@ namespace KEdHismeBD {
                 InicializaServer();
 
                 var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray1, ref OwnerData);
-                Params = "";
+                Params = Params is object[] ? (object) objArray1 : "";
                 return result;
             }
             catch (TimeoutException){
@@ -137,7 +137,7 @@ namespace KEdHismeBD {
                 // The retry sends objArray1 as it was left by the failed call, because it is
                 // passed by ref.
                 var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray1, ref OwnerData);
-                Params = "";
+                Params = Params is object[] ? (object) objArray1 : "";
                 return result;
             }
             catch (System.Exception ex){
