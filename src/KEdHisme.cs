@@ -44,7 +44,8 @@ namespace KEdHismeBD {
             Set_Appserver(g_valueA, g_valueB);
             // A new channel starts a new server session, so the last login input is replayed on
             // it. Only a result of 1 counts as failure. If ProgramLogin itself hits a connection
-            // loss or timeout it returns 0, so this method does not throw in that case.
+            // loss or timeout it returns 0, so the login step does not throw in that case; a
+            // company to set again then fails with a COM error.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
