@@ -106,10 +106,8 @@ namespace KEdHismeBD {
                 Params = "";
             }
             if (!(Params is object[]) || Params is System.DBNull) {
-                object[] objArray2 = new object[1];
-                object o1 = Params;
-                objArray2[0] = o1;
-                objArray1 = objArray2;
+                objArray1 = new object[1];
+                objArray1[0] = Params;
             }else{
                 objArray1 = (object[]) Params;
             }
@@ -234,9 +232,8 @@ namespace KEdHismeBD {
                 // Saved before the call so that InicializaServer can replay the same login on a
                 // new channel.
                 g_data_in = p_data_in;
-                object[] objArray1 = (object[]) p_data_in;
                 object[] objArray2;
-                int num2 = com.ProgramLogin(objArray1, out objArray2, out p_txtError);
+                int num2 = com.ProgramLogin((object[]) p_data_in, out objArray2, out p_txtError);
                 p_data_out = objArray2;
                 return num2;
             }catch (System.ServiceModel.FaultException ex){
@@ -316,11 +313,9 @@ namespace KEdHismeBD {
 
         public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT){
             try{
-                object[] objArray1 = (object[]) pArrPrograma;
                 object[] objArray2;
-                com.BuscarPathProgramaArreglo(objArray1, pStParams, pStTipUsua, pStCodUsua, out objArray2);
+                com.BuscarPathProgramaArreglo((object[]) pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out objArray2);
                 pDataOUT = objArray2;
-                return;
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException ex){
@@ -334,9 +329,7 @@ namespace KEdHismeBD {
 
         public int GenerarRMT(object pDataIN){
             try{
-                object[] objArray1 = (object[]) pDataIN;
-                int num1 = com.GenerarRMT(objArray1);
-                return num1;
+                return com.GenerarRMT((object[]) pDataIN);
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException ex){
@@ -350,8 +343,7 @@ namespace KEdHismeBD {
 
         public void AsignaEmpresa(object pDataIN){
             try{
-                object[] objArray1 = (object[]) pDataIN;
-                com.AsignaEmpresa(objArray1);
+                com.AsignaEmpresa((object[]) pDataIN);
                 // Saved so that InicializaServer can set the same company on a new channel.
                 g_empresa = pDataIN;
             }catch (System.ServiceModel.FaultException ex){
@@ -369,9 +361,8 @@ namespace KEdHismeBD {
             try{
                 // The cast is inside the try, so a non-array input is reported as a COM error
                 // carrying the type name.
-                object[] objArray1 = (object[]) pDataIN;
                 object[] objArray2;
-                int num1 = com.EjecutarSQL(objArray1, out objArray2, out pStError);
+                int num1 = com.EjecutarSQL((object[]) pDataIN, out objArray2, out pStError);
                 pDataOUT = objArray2;
                 return num1;
             }catch (System.ServiceModel.FaultException ex){
@@ -387,9 +378,8 @@ namespace KEdHismeBD {
                     throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
                 }
 
-                object[] objArray1 = (object[])pDataIN;
                 object[] objArray2;
-                int num1 = com.EjecutarSQL(objArray1, out objArray2, out pStError);
+                int num1 = com.EjecutarSQL((object[]) pDataIN, out objArray2, out pStError);
                 pDataOUT = objArray2;
                 return num1;
             }
@@ -417,7 +407,7 @@ namespace KEdHismeBD {
                     ((System.ServiceModel.IClientChannel) com).Abort();
                     return;
                 }
-                ((System.ServiceModel.ICommunicationObject) ((System.ServiceModel.IClientChannel) com)).Close();
+                ((System.ServiceModel.IClientChannel) com).Close();
             }
         }
     }
