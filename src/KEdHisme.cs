@@ -96,7 +96,7 @@ namespace KEdHismeBD {
         }
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData){
-            object[] objArray1;
+            object[] paramsArray;
             if (CommandText == null) {
                 CommandText = "";
             }
@@ -106,18 +106,18 @@ namespace KEdHismeBD {
                 Params = "";
             }
             if (!(Params is object[]) || Params is System.DBNull) {
-                objArray1 = new object[1];
-                objArray1[0] = Params;
+                paramsArray = new object[1];
+                paramsArray[0] = Params;
             }else{
-                objArray1 = (object[]) Params;
+                paramsArray = (object[]) Params;
             }
 
             try
             {
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray1, ref OwnerData);
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 // A caller that passed an array receives the array returned by the service; any
                 // other Params is reset to "" after the call.
-                Params = Params is object[] ? (object) objArray1 : "";
+                Params = Params is object[] ? (object) paramsArray : "";
                 return result;
             }
             catch (System.ServiceModel.FaultException ex){
@@ -126,17 +126,17 @@ namespace KEdHismeBD {
             catch (CommunicationException){
                 InicializaServer();
 
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray1, ref OwnerData);
-                Params = Params is object[] ? (object) objArray1 : "";
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
+                Params = Params is object[] ? (object) paramsArray : "";
                 return result;
             }
             catch (TimeoutException){
                 InicializaServer();
 
-                // The retry sends objArray1 as it was left by the failed call, because it is
+                // The retry sends paramsArray as it was left by the failed call, because it is
                 // passed by ref.
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray1, ref OwnerData);
-                Params = Params is object[] ? (object) objArray1 : "";
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
+                Params = Params is object[] ? (object) paramsArray : "";
                 return result;
             }
             catch (System.Exception ex){
@@ -145,22 +145,22 @@ namespace KEdHismeBD {
         }
 
         public object AS_DataRequest(string ProviderName, object Data){
-            object[] objArray1;
+            object[] dataArray;
             // Any non-DBNull value must be an object array. Other types throw InvalidCastException
             // here, before the try block, so that error is not converted to a COM error.
             if (!(Data is System.DBNull)) {
-                objArray1 = (object[]) Data;
+                dataArray = (object[]) Data;
             }else{
-                objArray1 = new object[1];
-                objArray1[0] = "";
+                dataArray = new object[1];
+                dataArray[0] = "";
             }
             try {
-                return com.AS_DataRequest(ProviderName, objArray1);
+                return com.AS_DataRequest(ProviderName, dataArray);
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException){
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, objArray1);
+                return com.AS_DataRequest(ProviderName, dataArray);
             }catch (TimeoutException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }catch (System.Exception ex){
@@ -232,10 +232,10 @@ namespace KEdHismeBD {
                 // Saved before the call so that InicializaServer can replay the same login on a
                 // new channel.
                 g_data_in = p_data_in;
-                object[] objArray2;
-                int num2 = com.ProgramLogin((object[]) p_data_in, out objArray2, out p_txtError);
-                p_data_out = objArray2;
-                return num2;
+                object[] dataOut;
+                int result = com.ProgramLogin((object[]) p_data_in, out dataOut, out p_txtError);
+                p_data_out = dataOut;
+                return result;
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException ex){
@@ -258,18 +258,18 @@ namespace KEdHismeBD {
         /// are reported with the inactivity message.
         /// </summary>
         public int Generic(object pDataIN, out object pDataOUT){
-            object[] objArray1;
+            object[] dataIn;
             if (pDataIN is DBNull) {
-                objArray1 = new object[1];
-                objArray1[0] = "";
+                dataIn = new object[1];
+                dataIn[0] = "";
             }else{
-                objArray1 = (object[]) pDataIN;
+                dataIn = (object[]) pDataIN;
             }
             try{
-                object[] objArray2;
-                int num1 = com.Generic(objArray1, out objArray2);
-                pDataOUT = objArray2;
-                return num1;
+                object[] dataOut;
+                int result = com.Generic(dataIn, out dataOut);
+                pDataOUT = dataOut;
+                return result;
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException ex){
@@ -313,9 +313,9 @@ namespace KEdHismeBD {
 
         public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT){
             try{
-                object[] objArray2;
-                com.BuscarPathProgramaArreglo((object[]) pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out objArray2);
-                pDataOUT = objArray2;
+                object[] dataOut;
+                com.BuscarPathProgramaArreglo((object[]) pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                pDataOUT = dataOut;
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException ex){
@@ -361,10 +361,10 @@ namespace KEdHismeBD {
             try{
                 // The cast is inside the try, so a non-array input is reported as a COM error
                 // carrying the type name.
-                object[] objArray2;
-                int num1 = com.EjecutarSQL((object[]) pDataIN, out objArray2, out pStError);
-                pDataOUT = objArray2;
-                return num1;
+                object[] dataOut;
+                int result = com.EjecutarSQL((object[]) pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
+                return result;
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
@@ -378,10 +378,10 @@ namespace KEdHismeBD {
                     throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
                 }
 
-                object[] objArray2;
-                int num1 = com.EjecutarSQL((object[]) pDataIN, out objArray2, out pStError);
-                pDataOUT = objArray2;
-                return num1;
+                object[] dataOut;
+                int result = com.EjecutarSQL((object[]) pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
+                return result;
             }
             catch (TimeoutException ex)
             {
