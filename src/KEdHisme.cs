@@ -18,7 +18,7 @@ namespace KEdHismeBD {
         /// Channel to a session-bound contract. Server state such as login and company lives only
         /// as long as this channel.
         /// </summary>
-        private ServiceReference.IKEdHismeWCF com;
+        private ServiceReference.IKEdHismeWCF channel;
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
@@ -61,15 +61,15 @@ namespace KEdHismeBD {
         public void Set_Appserver(string valueA, string valueB){
             g_valueA = valueA;
             g_valueB = valueB;
-            if (com != null) {
-                ((System.ServiceModel.IClientChannel) com).Abort();
+            if (channel != null) {
+                ((System.ServiceModel.IClientChannel) channel).Abort();
             }
-            com = new ServiceWrapper<ServiceReference.IKEdHismeWCF>(valueA, valueB).Channel;
+            channel = new ServiceWrapper<ServiceReference.IKEdHismeWCF>(valueA, valueB).Channel;
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData){
             try{
-                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                var result = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM caller always receives a value.
                 return result ?? System.DBNull.Value;
             }catch (System.ServiceModel.FaultException ex){
@@ -84,7 +84,7 @@ namespace KEdHismeBD {
                 if (!(ex is CommunicationObjectFaultedException)) {
                     throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
                 }
-                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                var result = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return result ?? System.DBNull.Value;
             }catch (TimeoutException ex){
                 // The server may have applied the delta before the timeout, so it is not sent again.
@@ -114,7 +114,7 @@ namespace KEdHismeBD {
 
             try
             {
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
+                var result = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 // A caller that passed an array receives the array returned by the service; any
                 // other Params is reset to "" after the call.
                 Params = Params is object[] ? (object) paramsArray : "";
@@ -126,7 +126,7 @@ namespace KEdHismeBD {
             catch (CommunicationException){
                 InicializaServer();
 
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
+                var result = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 Params = Params is object[] ? (object) paramsArray : "";
                 return result;
             }
@@ -135,7 +135,7 @@ namespace KEdHismeBD {
 
                 // The retry sends paramsArray as it was left by the failed call, because it is
                 // passed by ref.
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
+                var result = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 Params = Params is object[] ? (object) paramsArray : "";
                 return result;
             }
@@ -155,12 +155,12 @@ namespace KEdHismeBD {
                 dataArray[0] = "";
             }
             try {
-                return com.AS_DataRequest(ProviderName, dataArray);
+                return channel.AS_DataRequest(ProviderName, dataArray);
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException){
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, dataArray);
+                return channel.AS_DataRequest(ProviderName, dataArray);
             }catch (TimeoutException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }catch (System.Exception ex){
@@ -170,12 +170,12 @@ namespace KEdHismeBD {
 
         public object AS_GetProviderNames(){
             try {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException){
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }catch (TimeoutException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }catch (System.Exception ex){
@@ -185,12 +185,12 @@ namespace KEdHismeBD {
 
         public object AS_GetParams(string ProviderName, ref object OwnerData){
             try{
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException){
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }catch (TimeoutException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }catch (System.Exception ex){
@@ -200,12 +200,12 @@ namespace KEdHismeBD {
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData){
             try{
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException){
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }catch (TimeoutException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }catch (System.Exception ex){
@@ -215,7 +215,7 @@ namespace KEdHismeBD {
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData){
             try{
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException ex){
@@ -233,7 +233,7 @@ namespace KEdHismeBD {
                 // new channel.
                 g_data_in = p_data_in;
                 object[] dataOut;
-                int result = com.ProgramLogin((object[]) p_data_in, out dataOut, out p_txtError);
+                int result = channel.ProgramLogin((object[]) p_data_in, out dataOut, out p_txtError);
                 p_data_out = dataOut;
                 return result;
             }catch (System.ServiceModel.FaultException ex){
@@ -267,7 +267,7 @@ namespace KEdHismeBD {
             }
             try{
                 object[] dataOut;
-                int result = com.Generic(dataIn, out dataOut);
+                int result = channel.Generic(dataIn, out dataOut);
                 pDataOUT = dataOut;
                 return result;
             }catch (System.ServiceModel.FaultException ex){
@@ -283,7 +283,7 @@ namespace KEdHismeBD {
 
         public DateTime BuscarFechaServidor(){
             try{
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException ex){
@@ -299,7 +299,7 @@ namespace KEdHismeBD {
 
         public void ActualizarSalidas(string pStCodProg){
             try{
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException ex){
@@ -314,7 +314,7 @@ namespace KEdHismeBD {
         public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT){
             try{
                 object[] dataOut;
-                com.BuscarPathProgramaArreglo((object[]) pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                channel.BuscarPathProgramaArreglo((object[]) pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
                 pDataOUT = dataOut;
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
@@ -329,7 +329,7 @@ namespace KEdHismeBD {
 
         public int GenerarRMT(object pDataIN){
             try{
-                return com.GenerarRMT((object[]) pDataIN);
+                return channel.GenerarRMT((object[]) pDataIN);
             }catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }catch (CommunicationException ex){
@@ -343,7 +343,7 @@ namespace KEdHismeBD {
 
         public void AsignaEmpresa(object pDataIN){
             try{
-                com.AsignaEmpresa((object[]) pDataIN);
+                channel.AsignaEmpresa((object[]) pDataIN);
                 // Saved so that InicializaServer can set the same company on a new channel.
                 g_empresa = pDataIN;
             }catch (System.ServiceModel.FaultException ex){
@@ -362,7 +362,7 @@ namespace KEdHismeBD {
                 // The cast is inside the try, so a non-array input is reported as a COM error
                 // carrying the type name.
                 object[] dataOut;
-                int result = com.EjecutarSQL((object[]) pDataIN, out dataOut, out pStError);
+                int result = channel.EjecutarSQL((object[]) pDataIN, out dataOut, out pStError);
                 pDataOUT = dataOut;
                 return result;
             }catch (System.ServiceModel.FaultException ex){
@@ -379,7 +379,7 @@ namespace KEdHismeBD {
                 }
 
                 object[] dataOut;
-                int result = com.EjecutarSQL((object[]) pDataIN, out dataOut, out pStError);
+                int result = channel.EjecutarSQL((object[]) pDataIN, out dataOut, out pStError);
                 pDataOUT = dataOut;
                 return result;
             }
@@ -400,14 +400,14 @@ namespace KEdHismeBD {
         }
 
         public void Dispose(){
-            if (com != null) {
+            if (channel != null) {
                 // A faulted WCF channel cannot be closed, and Close would throw, so it is aborted
                 // instead.
-                if (((System.ServiceModel.IClientChannel) com).State == System.ServiceModel.CommunicationState.Faulted){
-                    ((System.ServiceModel.IClientChannel) com).Abort();
+                if (((System.ServiceModel.IClientChannel) channel).State == System.ServiceModel.CommunicationState.Faulted){
+                    ((System.ServiceModel.IClientChannel) channel).Abort();
                     return;
                 }
-                ((System.ServiceModel.IClientChannel) com).Close();
+                ((System.ServiceModel.IClientChannel) channel).Close();
             }
         }
     }
